@@ -1,13 +1,7 @@
 using combit.Reporting;
 using zenlera.Etikettierung.Models;
 using zenlera.Etikettierung.ViewModels;
-using Sagede.OfficeLine;
 using Sagede.OfficeLine.Data;
-using Sagede.OfficeLine.Engine;
-using Sagede.OfficeLine.Wawi.BelegEngine;
-using Sagede.OfficeLine.Wawi.BelegEngine.Uebernahme;
-using Sagede.OfficeLine.Wawi.LagerEngine.Chargen;
-using Sagede.OfficeLine.Wawi.LagerEngine.Seriennummern;
 using Sagede.OfficeLine.Wawi.Tools;
 using System;
 using System.Collections.Generic;

@@ -1,10 +1,7 @@
 using System.Text;
 
-using Sagede.OfficeLine.Core;
 using Sagede.OfficeLine.Wawi.LagerEngine;
-using Sagede.OfficeLine.Wawi.Data.Layer;
 using Sagede.OfficeLine.Data;
-using Sagede.OfficeLine.Engine;
 
 using zenlera.Etikettierung.Core;
 using zenlera.Etikettierung.Models.Interfaces;

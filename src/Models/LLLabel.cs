@@ -6,11 +6,6 @@ using System.Data;
 using combit.Reporting;
 
 using Sagede.OfficeLine.Interop90;
-using Sagede.OfficeLine.Core;
-using Sagede.OfficeLine.Wawi.LagerEngine;
-using Sagede.OfficeLine.Wawi.Data.Layer;
-using Sagede.OfficeLine.Data;
-using Sagede.OfficeLine.Engine;
 using System.Runtime.InteropServices;
 
 using zenlera.Etikettierung.Core;

@@ -1,8 +1,6 @@
-using MaterialDesignThemes.Wpf;
 using zenlera.Etikettierung.Models;
 using zenlera.Etikettierung.Properties;
 using zenlera.Etikettierung.Views;
-using Sagede.OfficeLine.Engine;
 using System.Collections.ObjectModel;
 
 namespace zenlera.Etikettierung.ViewModels

@@ -1,12 +1,13 @@
-using Sagede.OfficeLine.Data;
 using Sagede.OfficeLine.Wawi.LagerEngine;
 
 namespace zenlera.Etikettierung.Models.Interfaces
 {
 	/// <summary>
 	/// Article data used for label printing, with units, decimal places and conversion factors for
-	/// base, sales, packaging and outer packaging.
+	/// base, sales, packaging and outer packaging. Read-only; the Dezimalstellen, Mengeneinheit and
+	/// Umrechnungsfaktor members come in matching sets for the base, UVP, VK and VP units.
 	/// </summary>
+	[System.Runtime.InteropServices.ComVisible(true)]
 	public interface IArtikel
 	{
 		string Artikelnummer { get; }
@@ -23,6 +24,9 @@ namespace zenlera.Etikettierung.Models.Interfaces
 
 		string MengeneinheitVK { get; }
 		short DezimalstellenVK { get; }
+		/// <summary>
+		/// Factors for converting a quantity from the base unit to the given unit.
+		/// </summary>
 		decimal UmrechnungsfaktorVK { get; }
 
 		string MengeneinheitVP { get; }

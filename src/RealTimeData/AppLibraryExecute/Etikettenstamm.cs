@@ -3,9 +3,6 @@ using System.Text;
 using System.IO;
 
 using Sagede.Core.Tools;
-using Sagede.OfficeLine.Core;
-using Sagede.OfficeLine.Wawi.Tools;
-using Sagede.OfficeLine.Wawi.Data.Layer;
 using Sagede.OfficeLine.Data;
 using Sagede.OfficeLine.Engine;
 

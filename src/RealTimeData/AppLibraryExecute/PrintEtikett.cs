@@ -1,9 +1,6 @@
 using System;
 using System.Text;
 
-using Sagede.OfficeLine.Core;
-using Sagede.OfficeLine.Wawi.Tools;
-using Sagede.OfficeLine.Wawi.Data.Layer;
 using Sagede.OfficeLine.Data;
 using Sagede.OfficeLine.Engine;
 

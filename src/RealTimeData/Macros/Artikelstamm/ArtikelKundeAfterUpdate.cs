@@ -3,7 +3,6 @@ using System.Text;
 using zenlera.Etikettierung.Core;
 using Sagede.OfficeLine.Data;
 using Sagede.OfficeLine.Shared.RealTimeData.MacroProcess;
-using Sagede.OfficeLine.Wawi.BelegEngine;
 using Sagede.Shared.RealTimeData.Common;
 
 namespace zenlera.Etikettierung.RealTimeData.Macros.Artikelstamm

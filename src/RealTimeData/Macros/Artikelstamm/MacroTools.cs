@@ -1,5 +1,4 @@
 using zenlera.Etikettierung.Core;
-using Sagede.Core.Data;
 using Sagede.OfficeLine.Shared.RealTimeData.MacroProcess;
 using Sagede.Shared.RealTimeData.Common;
 using System;

@@ -1,8 +1,6 @@
 using System;
-using Sagede.OfficeLine.Wawi.BelegEngine;
 using Sagede.Shared.RealTimeData.Common;
 using Sagede.OfficeLine.Shared.RealTimeData.MacroProcess;
-using Sagede.OfficeLine.Data;
 using zenlera.Etikettierung.Core;
 
 namespace zenlera.Etikettierung.RealTimeData.Macros.Belegerfassung

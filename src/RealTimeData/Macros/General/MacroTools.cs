@@ -3,7 +3,6 @@ using System.Text;
 
 using Sagede.OfficeLine.Shared.RealTimeData.MacroProcess;
 using Sagede.Shared.RealTimeData.Common;
-using Sagede.OfficeLine.Wawi.BelegEngine;
 using Sagede.OfficeLine.Data;
 using zenlera.Etikettierung.Core;
 
