@@ -207,6 +207,42 @@ WHERE AddIn=@AddIn AND Kategorie=@Kategorie AND EtikettName=@EtikettName AND Man
                 AppCore.Mandant.RollbackTransaction();
             }
         }
+
+        /// <summary>
+        /// Prints every active label assigned to the document code and entry type for this
+        /// client, once per label, with the document's rows.
+        /// </summary>
+        public void PrintBelegEtiketten(int _BelID, short _Erfassungsart, string _Belegkennzeichen)
+        {
+            //Alle in netEtikettBelegkennzeichen dem entsprechnden Belegkz zuordnete Etiketten holen
+            IGenericCommand command = AppCore.Mandant.CreateCommand();
+            command.CommandText = @"
+
+SELECT e.AddIn, e.Kategorie, e.EtikettName
+FROM netEtikettBelegkennzeichen eb
+	JOIN netEtikett e ON e.EtikettID=eb.EtikettID 
+WHERE eb.Belegkennzeichen=@Belegkennzeichen AND eb.Erfassungsart=@Erfassungsart AND e.Mandant=@Mandant AND eb.Aktiv=1";
+            command.AppendInParameter("Belegkennzeichen", typeof(string), _Belegkennzeichen);
+            command.AppendInParameter("Erfassungsart", typeof(short), _Erfassungsart);
+            command.AppendInParameter("Mandant", typeof(short), AppCore.Mandant.Id);
+
+            using (IGenericReader reader = command.ExecuteReader())
+            {
+                // One parameter list serves every label, so every template receives only
+                // Mandant and BelID.
+                CommandParameterList _Params = new CommandParameterList();
+                _Params.Add("Mandant", typeof(short), AppCore.Mandant.Id);
+                _Params.Add("BelID", typeof(int), _BelID);
+
+                while (reader.Read())
+                {
+                    LLLabel _LL = new LLLabel(reader.GetString("AddIn"), reader.GetString("Kategorie"), reader.GetString("EtikettName"));
+                    // Prints straight to the printer with no preview. The number of copies is
+                    // the label's Quantity, which defaults to 1.
+                    _LL.PrintLabel(_Params, false);
+                }
+            }
+        }
         #endregion
 
         #region Etiketten-Stammdaten
@@ -832,6 +868,7 @@ ORDER BY CASE WHEN ed.UserName='*' THEN 1 ELSE 0 END ASC, CASE WHEN ed.ComputerN
                 sqlReader.Command.AppendInParameter("EtikettName", typeof(string), _EtikettName);
                 sqlReader.Command.AppendInParameter("UserName", typeof(string), _UserName);
                 sqlReader.Command.AppendInParameter("ComputerName", typeof(string), _ComputerName);
+                sqlReader.Command.AppendInParameter("Mandant", typeof(short), AppCore.Mandant.Id);
 
                 return sqlReader.GetList();
             }

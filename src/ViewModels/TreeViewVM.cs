@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Linq;
 
 using zenlera.Etikettierung.Core;
 using Sagede.OfficeLine.Data;
@@ -16,17 +18,22 @@ namespace zenlera.Etikettierung.ViewModels
             cmd.CommandText = "SELECT Hauptartikelgruppe, CASE WHEN VaterArtikelgruppe = 'EMPTY' THEN NULL ELSE VaterArtikelgruppe END AS VaterArtikelgruppe, Artikelgruppe, Bezeichnung FROM KHKArtikelgruppen WHERE Mandant=@Mandant ORDER BY Hauptartikelgruppe, CASE WHEN VaterArtikelgruppe = 'EMPTY' THEN NULL ELSE VaterArtikelgruppe END, Artikelgruppe";
             cmd.AppendInParameter("Mandant", typeof(short), AppCore.Mandant.Id);
 
+            // Pairs of parent group (null at the top) and group
+            var gruppen = new List<KeyValuePair<string, string>>();
             using (IGenericReader rd = cmd.ExecuteReader())
             {
                 while (rd.Read())
                 {
+                    gruppen.Add(new KeyValuePair<string, string>(rd.GetNullableString("VaterArtikelgruppe"), rd.GetString("Artikelgruppe")));
                 }
             }
 
-            
-            TreeViewItem[] subitems = new TreeViewItem[]{ new TreeViewItem("1.1"), new TreeViewItem("1.2"), new TreeViewItem("1.3") };
+            // Each group once, under its parent group
+            TreeViewItem[] subItems(string _Vater) => gruppen.Where(g => g.Key == _Vater).Select(g => g.Value).Distinct()
+                .Select(g => new TreeViewItem(g, subItems(g))).ToArray();
 
-            Artikelgruppen.Add(new TreeViewItem("1", subitems));
+            foreach (TreeViewItem item in subItems(null))
+                Artikelgruppen.Add(item);
         }
     }
 

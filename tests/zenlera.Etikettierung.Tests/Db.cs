@@ -3,6 +3,7 @@ using System.IO;
 using Host;
 using Sagede.OfficeLine.Data;
 using Sagede.OfficeLine.Engine;
+using Sagede.Shared.RealTimeData.Common;
 using Xunit;
 using zenlera.Etikettierung.Core;
 
@@ -42,6 +43,15 @@ namespace zenlera.Etikettierung.Tests
         {
             Exec("INSERT INTO netEtikett (EtikettID, AddIn, Kategorie, EtikettName, Mandant, Datenquelle, Drucker) VALUES (@p0, 'zenlera.Etikettierung', @p1, @p2, 1, @p3, @p4)",
                 _EtikettID, _Kategorie, _Name, _Query, System.Text.Encoding.Unicode.GetBytes("[ELP]\r\n\r\nDeviceName=\"" + _Device + "\"\r\n"));
+        }
+
+        /// <summary>Runs a macro as the host does, with Name=Value pairs as its parameters.</summary>
+        protected NamedParameters Macro(string _Macro, out bool _Cancel, out string _CancelMessage, params string[] _Pairs)
+        {
+            var parameters = new NamedParameters();
+            foreach (string pair in _Pairs)
+                parameters.SetParameter(pair.Substring(0, pair.IndexOf('=')), pair.Substring(pair.IndexOf('=') + 1));
+            return Program.RunMacro(Mandant, _Macro, parameters, out _Cancel, out _CancelMessage);
         }
 
         protected string Printed(string _Printer)

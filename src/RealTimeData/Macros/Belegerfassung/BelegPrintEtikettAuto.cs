@@ -30,6 +30,9 @@ namespace zenlera.Etikettierung.RealTimeData.Macros.Belegerfassung
                     return parameters;
                 }
 
+                AppCore.Mandant = this.Mandant;
+                AppCore.DBLayer.PrintBelegEtiketten(belid.Value, (short)erfassungsart.Value, belegkennzeichen);
+
                 cancel = false;
                 cancelMessage = string.Empty;
                 return parameters;
