@@ -194,18 +194,18 @@ namespace zenlera.Etikettierung.ViewModels
                 {
                     case LabelType.VKPositionStueckliste:
                         filter = "BelPosID=@BelPosID AND BelPosStID=@BelPosStID";
-                        clist.Add("$WHERECLAUSE$", filter);
+                        clist.Add("$WHERECLAUSE$", typeof(String), filter);
                         clist.Add("BelPosID", typeof(Int32), _Position.BelPosID);
                         clist.Add("BelPosStID", typeof(Int32), _Position.BelPosStID);
                         break;
                     case LabelType.Artikel:
                         filter = "KHKArtikel.Artikelnummer=@Artikelnummer AND KHKArtikelVarianten.AuspraegungID=@AuspraegungID";
-                        clist.Add("$WHERECLAUSE$", filter);
+                        clist.Add("$WHERECLAUSE$", typeof(String), filter);
                         // "1=2" is always false and "1=1" always true, so these placeholders turn
                         // batch and serial number data off for article labels and on for the main
                         // position labels.
-                        clist.Add("$CLAUSE_CHARGE$", "1=2");
-                        clist.Add("$CLAUSE_SERIENNUMMER$", "1=2");
+                        clist.Add("$CLAUSE_CHARGE$", typeof(String), "1=2");
+                        clist.Add("$CLAUSE_SERIENNUMMER$", typeof(String), "1=2");
                         clist.Add("Artikelnummer", typeof(String), _Position.Artikelnummer);
                         clist.Add("AuspraegungID", typeof(Int32), _Position.AuspraegungID);
                         break;
@@ -223,17 +223,17 @@ namespace zenlera.Etikettierung.ViewModels
                         {
                             clist.Add("BelID", typeof(Int32), Beleg.BelID);
                             clist.Add("BelPosID", typeof(Int32), _Position.BelPosID);
-                            clist.Add("$WHERECLAUSE$", filter);
-                            clist.Add("$CLAUSE_CHARGE$", "1=1");
-                            clist.Add("$CLAUSE_SERIENNUMMER$", "1=1");
+                            clist.Add("$WHERECLAUSE$", typeof(String), filter);
+                            clist.Add("$CLAUSE_CHARGE$", typeof(String), "1=1");
+                            clist.Add("$CLAUSE_SERIENNUMMER$", typeof(String), "1=1");
                         }
                         else
                         {
                             clist.Add("BelID", typeof(Int32), Beleg.BelID);
                             clist.Add("BelPosID", typeof(Int32), _Position.BelPosID);
-                            clist.Add("$WHERECLAUSE$", filter);
-                            clist.Add("$CLAUSE_CHARGE$", "1=2");
-                            clist.Add("$CLAUSE_SERIENNUMMER$", "1=2");
+                            clist.Add("$WHERECLAUSE$", typeof(String), filter);
+                            clist.Add("$CLAUSE_CHARGE$", typeof(String), "1=2");
+                            clist.Add("$CLAUSE_SERIENNUMMER$", typeof(String), "1=2");
                         }
                         break;
                 }
