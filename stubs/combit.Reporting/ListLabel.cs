@@ -42,11 +42,9 @@ namespace combit.Reporting
     {
         public ExportConfiguration(LlExportTarget _Target, string _Path, Stream _Project, Stream _Printer)
         {
-            Target = _Target;
             Path = _Path;
         }
 
-        public LlExportTarget Target { get; }
         public string Path { get; }
     }
 
