@@ -38,9 +38,7 @@ Options: MANDANT (default 1) and BENUTZER (default the user name) as settings.";
                     Console.WriteLine("Execute returned: \"" + RunAppLibrary(mandant, args[1], args[2], Pairs(args.Skip(3))) + "\"");
                     return 0;
                 case "macro":
-                    var parameters = new NamedParameters();
-                    parameters.AddRange(Pairs(args.Skip(2)).Select(p => new NamedParameter { Name = p.Key, Value = p.Value?.ToString() }));
-                    parameters = RunMacro(mandant, args[1], parameters, out bool cancel, out string cancelMessage);
+                    var parameters = RunMacro(mandant, args[1], MacroParameters(args.Skip(2)), out bool cancel, out string cancelMessage);
                     Console.WriteLine("cancel: " + cancel + Environment.NewLine + "cancelMessage: " + cancelMessage);
                     foreach (NamedParameter p in parameters)
                         Console.WriteLine(p.Name + "=" + p.Value);
@@ -75,6 +73,14 @@ Options: MANDANT (default 1) and BENUTZER (default the user name) as settings.";
         public static NamedParameters RunMacro(Mandant _Mandant, string _Macro, NamedParameters _Parameters, out bool _Cancel, out string _CancelMessage)
         {
             return ((MacroProcessBase)Create("RealTimeData.Macros." + _Macro)).Run(_Mandant, _Parameters, out _Cancel, out _CancelMessage);
+        }
+
+        /// <summary>A macro's NamedParameters from Name=Value pairs.</summary>
+        public static NamedParameters MacroParameters(System.Collections.Generic.IEnumerable<string> _Pairs)
+        {
+            var parameters = new NamedParameters();
+            parameters.AddRange(Pairs(_Pairs).Select(p => new NamedParameter { Name = p.Key, Value = p.Value?.ToString() }));
+            return parameters;
         }
 
         private static object Create(string _Name)

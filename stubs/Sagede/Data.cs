@@ -285,14 +285,14 @@ namespace Sagede.OfficeLine.Data
         {
             var result = new List<T>();
             var reader = (GenericReader)Command.ExecuteReader();
+            var properties = reader.Names.Select(n => typeof(T).GetProperties().FirstOrDefault(p => string.Equals(p.Name, n, StringComparison.OrdinalIgnoreCase))).ToArray();
             foreach (object[] row in reader.Rows)
             {
                 T item = new T();
-                for (int i = 0; i < reader.Names.Length; i++)
+                for (int i = 0; i < properties.Length; i++)
                 {
-                    var property = typeof(T).GetProperties().FirstOrDefault(p => string.Equals(p.Name, reader.Names[i], StringComparison.OrdinalIgnoreCase));
-                    if (property != null && !(row[i] is DBNull))
-                        property.SetValue(item, Convert.ChangeType(row[i], property.PropertyType, CultureInfo.InvariantCulture));
+                    if (properties[i] != null && !(row[i] is DBNull))
+                        properties[i].SetValue(item, Convert.ChangeType(row[i], properties[i].PropertyType, CultureInfo.InvariantCulture));
                 }
                 result.Add(item);
             }

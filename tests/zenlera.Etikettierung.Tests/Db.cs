@@ -48,10 +48,7 @@ namespace zenlera.Etikettierung.Tests
         /// <summary>Runs a macro as the host does, with Name=Value pairs as its parameters.</summary>
         protected NamedParameters Macro(string _Macro, out bool _Cancel, out string _CancelMessage, params string[] _Pairs)
         {
-            var parameters = new NamedParameters();
-            foreach (string pair in _Pairs)
-                parameters.SetParameter(pair.Substring(0, pair.IndexOf('=')), pair.Substring(pair.IndexOf('=') + 1));
-            return Program.RunMacro(Mandant, _Macro, parameters, out _Cancel, out _CancelMessage);
+            return Program.RunMacro(Mandant, _Macro, Program.MacroParameters(_Pairs), out _Cancel, out _CancelMessage);
         }
 
         protected string Printed(string _Printer)
