@@ -90,14 +90,14 @@ SELECT Etikett, Drucker, Datenquelle FROM netEtikett WHERE AddIn='zenlera.Etiket
 									}
 								}
 
+								//OpenFile-Dialogbox
+								if ((myStream = saveFileDialog1.OpenFile()) != null)
+									myStream.Close();
+
 								//Daten exportieren
 								File.WriteAllBytes(filepath, label);
 								File.WriteAllBytes(project, drucker);
 								File.WriteAllText(sql, datenquelle);
-
-								//OpenFile-Dialogbox
-								if ((myStream = saveFileDialog1.OpenFile()) != null)
-									myStream.Close();
 							}
 
 							break;
