@@ -35,7 +35,10 @@ Options: MANDANT (default 1) and BENUTZER (default the user name) as settings.";
                     Console.WriteLine("Database prepared.");
                     return 0;
                 case "app":
-                    Console.WriteLine("Execute returned: \"" + RunAppLibrary(mandant, args[1], args[2], Pairs(args.Skip(3))) + "\"");
+                    var fields = Pairs(args.Skip(3));
+                    Console.WriteLine("Execute returned: \"" + RunAppLibrary(mandant, args[1], args[2], fields) + "\"");
+                    foreach (var field in fields)
+                        Console.WriteLine(field.Key + "=" + field.Value);
                     return 0;
                 case "macro":
                     var parameters = RunMacro(mandant, args[1], MacroParameters(args.Skip(2)), out bool cancel, out string cancelMessage);
@@ -58,7 +61,8 @@ Options: MANDANT (default 1) and BENUTZER (default the user name) as settings.";
                 _Mandant.CreateCommand(File.ReadAllText(Path.Combine(folder, script))).ExecuteNonQuery();
         }
 
-        /// <summary>Runs the class of that name under RealTimeData.AppLibraryExecute; Data fields beginning with _ go to MacroTempVars.</summary>
+        /// <summary>Runs the class of that name under RealTimeData.AppLibraryExecute; Data fields beginning with _ go to MacroTempVars.
+        /// Afterwards _Fields holds what the class wrote back to both, as the host shows it on the screen.</summary>
         public static string RunAppLibrary(Mandant _Mandant, string _Class, string _Function, DataFields _Fields)
         {
             var data = new DataFields();
@@ -66,7 +70,10 @@ Options: MANDANT (default 1) and BENUTZER (default the user name) as settings.";
             foreach (var field in _Fields)
                 (field.Key.StartsWith("_") ? tempVars : data)[field.Key] = field.Value;
             var instance = (AppLibraryExecuteBase)Create("RealTimeData.AppLibraryExecute." + _Class);
-            return instance.Run(_Mandant, _Function, data, tempVars);
+            string result = instance.Run(_Mandant, _Function, data, tempVars);
+            foreach (var field in data.Concat(tempVars))
+                _Fields[field.Key] = field.Value;
+            return result;
         }
 
         /// <summary>Runs the macro of that name under RealTimeData.Macros, e.g. General.MacroTools.</summary>
