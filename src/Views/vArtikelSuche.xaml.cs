@@ -36,8 +36,6 @@ namespace zenlera.Etikettierung.Views
         {
             InitializeComponent();
 
-            DataContext = VmArtikelSuche;
-
             cmbFilter.ItemsSource = Enum.GetValues(typeof(vm.vmArtikelSuche.FilterArten)).Cast<vm.vmArtikelSuche.FilterArten>();
             cmbFilter.SelectedIndex = 0;
 
@@ -54,6 +52,8 @@ namespace zenlera.Etikettierung.Views
                 VmArtikelSuche.FilterText = _Artikelnummer;
                 VmArtikelSuche.FilterArt = vm.vmArtikelSuche.FilterArten.Artikelnummer;
             }
+
+            DataContext = VmArtikelSuche;
         }
 
         /// <summary>
