@@ -6,11 +6,13 @@ using Xunit;
 using zenlera.Etikettierung.Core;
 using zenlera.Etikettierung.Models;
 using zenlera.Etikettierung.Tools;
+using zenlera.Etikettierung.ViewModels;
+using Erfassungsart = Sagede.OfficeLine.Wawi.Tools.Erfassungsart;
 using Interop = Sagede.OfficeLine.Interop90;
 
 namespace zenlera.Etikettierung.Tests
 {
-    /// <summary>Jobs 11 to 13: the COM classes as the host's scripts use them.</summary>
+    /// <summary>Jobs 11 to 13 and 15: the COM classes as the host's scripts use them.</summary>
     public class ComTests : DbTest
     {
         private const string AddIn = "zenlera.Etikettierung";
@@ -135,6 +137,34 @@ namespace zenlera.Etikettierung.Tests
             Assert.Equal(0, profil.ProfilID);
             Assert.Equal(0L, Scalar("SELECT COUNT(*) FROM netEtikettenArtikelProfil"));
             Assert.Equal(0L, Scalar("SELECT COUNT(*) FROM netEtikettenArtikelProfilKategorie"));
+        }
+
+        [Fact]
+        public void vmPositionen_prints_the_active_positions_labels_from_the_Standardprofil_with_the_customer_label_as_base()
+        {
+            Exec("UPDATE KHKKontokorrent SET USER_VKPosEtikett='Kundenetikett' WHERE Kto='D10000'");
+            Exec("INSERT INTO KHKVKBelege (Mandant, BelID, Belegjahr, Belegnummer, A0Empfaenger) VALUES (1, 4711, 2026, 15, 'D10000')");
+            Exec(@"INSERT INTO KHKVKBelegePositionen (Mandant, BelPosID, BelID, PosType, Position, Artikelnummer, AuspraegungID, MengeBasiseinheit, MengeVKEinheit, MengeVKUmrechnung) VALUES
+                (1, 1, 4711, 1, '1', 'A-100', 0, 'Stk', 'Kar', 12), (1, 2, 4711, 1, '2', 'B-200', 0, 'Stk', 'Kar', 12)");
+            Exec("INSERT INTO KHKArtikel (Mandant, Artikelnummer, UmrechnungsfaktorVPVK, USER_Etikettierung) VALUES (1, 'A-100', 2.5, -1), (1, 'B-200', 1, 0)");
+            Exec("INSERT INTO KHKArtikelVarianten (Mandant, Artikelnummer, AuspraegungID) VALUES (1, 'A-100', 0), (1, 'B-200', 0)");
+            Exec("INSERT INTO netEtikettenArtikelProfil (Mandant, Bezeichnung) VALUES (1, '[Standardprofil]')");
+            Exec(@"INSERT INTO netEtikettenArtikelProfilKategorie (ProfilID, Kategorie, Etikett, Drucker, Mengenberechnung) VALUES
+                (1, 'VKPosition', 'Position', NULL, '{KHKArtikel.UmrechnungsfaktorVPVK}'), (1, 'VKPositionVerkauf', 'Karton', 'Versand', '{KHKVKBelegePositionen.MengeVKUmrechnung} / 10')");
+            const string query = "SELECT Artikelnummer FROM KHKVKBelegePositionen WHERE $WHERECLAUSE$ AND Mandant=@Mandant";
+            Label(2, "VKPosition", "Position", "Lager", query);
+            Label(3, "VKPosition", "Kundenetikett", "Kundendrucker", query);
+            Label(4, "VKPosition", "Karton", "-", query);
+
+            var positionen = new vmPositionen();
+            positionen.Init(Mandant, LabelType.VKPosition, Erfassungsart.VKAuft);
+            positionen.Belegnummer = "2026-15";
+            positionen.PrintLabels(false);
+
+            Assert.Equal(3, Count(Printed("Kundendrucker"), "artikelnummer: A-100"));
+            Assert.Equal(2, Count(Printed("Versand"), "artikelnummer: A-100"));
+            Assert.Null(Printed("Lager"));
+            Assert.DoesNotContain("B-200", Printed("Kundendrucker") + Printed("Versand"));
         }
     }
 }
