@@ -175,7 +175,7 @@ namespace zenlera.Etikettierung.Core
         {
             // The label data and printer settings are updated together under one transaction. The
             // matching label row has to exist already, because this statement only updates.
-            AppCore.Mandant.MainDevice.GenericConnection.BeginTransaction();
+            AppCore.Mandant.BeginTransaction();
             try
             {
                 IGenericCommand command = AppCore.Mandant.CreateCommand();
@@ -202,9 +202,10 @@ WHERE AddIn=@AddIn AND Kategorie=@Kategorie AND EtikettName=@EtikettName AND Man
                 AppCore.Mandant.CommitTransaction();
                 return true;
             }
-            finally
+            catch (Exception)
             {
                 AppCore.Mandant.RollbackTransaction();
+                throw;
             }
         }
 
@@ -499,8 +500,9 @@ WHERE eb.Belegkennzeichen=@Belegkennzeichen AND eb.Erfassungsart=@Erfassungsart 
 
             // The document number is matched as "year-number" text built from Belegjahr and
             // Belegnummer. If several documents match, the lowest BelID is used.
-            command.CommandText = @"SELECT TOP(1) BelID FROM " + (_Erfassungsart == Erfassungsart.VerkaufsBeleg ? "KHKVKBelege" : "KHKEKBelege") + " WHERE CAST(Belegjahr AS varchar) + '-' + CAST(Belegnummer AS varchar) = @Belegnummer ORDER BY BelID";
+            command.CommandText = @"SELECT TOP(1) BelID FROM " + (_Erfassungsart == Erfassungsart.VerkaufsBeleg ? "KHKVKBelege" : "KHKEKBelege") + " WHERE CAST(Belegjahr AS varchar) + '-' + CAST(Belegnummer AS varchar) = @Belegnummer AND Mandant=@Mandant ORDER BY BelID";
             command.AppendInParameter("Belegnummer", typeof(string), _Belegnummer);
+            command.AppendInParameter("Mandant", typeof(short), AppCore.Mandant.Id);
             using (IGenericReader reader = command.ExecuteReader())
                 if (reader.Read())
                     if (reader.HasRows)

@@ -130,10 +130,10 @@ namespace zenlera.Etikettierung.ViewModels
         public bool LoadBeleg(int _BelID)
         {
             // Positions are prepared only after a document has been found; a null result leaves
-            // Beleg null.
-            Beleg = AppCore.DBLayer.GetBeleg(Kategorie, erfassungsart, _BelID);
+            // an empty document.
+            Beleg = AppCore.DBLayer.GetBeleg(Kategorie, erfassungsart, _BelID) ?? new vmBeleg();
 
-            if (Beleg == null)
+            if (Beleg.BelID == null)
                 return false;
 
             foreach (vmPosition pos in Beleg.Positionen)
@@ -147,7 +147,6 @@ namespace zenlera.Etikettierung.ViewModels
         /// </summary>
         public void PrintLabels(bool _Preview)
         {
-            // Beleg must not be null here; it is null after a failed LoadBeleg.
             if (Beleg.Positionen.Count == 0)
                 return;
 
@@ -158,8 +157,7 @@ namespace zenlera.Etikettierung.ViewModels
                 if (!pos.Aktiv)
                     continue;
 
-                // The packaging label reuses the sales parameters, so both print for the same
-                // document position.
+                // Each sub label gets the parameters built for its own category.
                 var paramBasis = GetCommandParameters(pos, pos.SubLabelBasis);
                 var paramVerkauf = GetCommandParameters(pos, pos.SubLabelVerkauf);
 
@@ -171,7 +169,7 @@ namespace zenlera.Etikettierung.ViewModels
 
                 printLabel(printedLabels, pos.SubLabelBasis, paramBasis, _Preview);
                 printLabel(printedLabels, pos.SubLabelVerkauf, paramVerkauf, _Preview);
-                printLabel(printedLabels, pos.SubLabelVerpackung, paramVerkauf, _Preview);
+                printLabel(printedLabels, pos.SubLabelVerpackung, GetCommandParameters(pos, pos.SubLabelVerpackung), _Preview);
             }
         }
 
@@ -276,7 +274,7 @@ namespace zenlera.Etikettierung.ViewModels
         /// <param name="_Position"></param>
         private void PreparePosition(vmPosition _Position)
         {
-            if (_Position.ProfilID == 0)
+            if (_Position.ProfilID == 0 && Standardprofil != null)
                 _Position.SetStandardProfil(Standardprofil);
             AppCore.DBLayer.SetMengenberechnung(_Position);
 
@@ -311,7 +309,7 @@ namespace zenlera.Etikettierung.ViewModels
             if (_Position.SubLabelVerkauf != null && !string.IsNullOrWhiteSpace(_Position.SubLabelVerkauf.Etikett))
             {
                 if (!etiketten.ContainsKey(_Position.SubLabelVerkauf.Etikett))
-                    etiketten.Add(_Position.SubLabelVerkauf.Etikett, new LLLabel(Properties.Resources.AddIn, _Position.KategorieString, _Position.SubLabelVerkauf.Etikett, 1));
+                    etiketten.Add(_Position.SubLabelVerkauf.Etikett, new LLLabel(Properties.Resources.AddIn, _Position.SubLabelVerkauf.TypString, _Position.SubLabelVerkauf.Etikett, 1));
                 if (string.IsNullOrWhiteSpace(_Position.SubLabelVerkauf.Drucker))
                     _Position.SubLabelVerkauf.Drucker = etiketten[_Position.SubLabelVerkauf.Etikett].DefaultPrinter;
 
@@ -320,7 +318,7 @@ namespace zenlera.Etikettierung.ViewModels
             if (_Position.SubLabelVerpackung != null && !string.IsNullOrWhiteSpace(_Position.SubLabelVerpackung.Etikett))
             {
                 if (!etiketten.ContainsKey(_Position.SubLabelVerpackung.Etikett))
-                    etiketten.Add(_Position.SubLabelVerpackung.Etikett, new LLLabel(Properties.Resources.AddIn, _Position.KategorieString, _Position.SubLabelVerpackung.Etikett, 1));
+                    etiketten.Add(_Position.SubLabelVerpackung.Etikett, new LLLabel(Properties.Resources.AddIn, _Position.SubLabelVerpackung.TypString, _Position.SubLabelVerpackung.Etikett, 1));
                 if (string.IsNullOrWhiteSpace(_Position.SubLabelVerpackung.Drucker))
                     _Position.SubLabelVerpackung.Drucker = etiketten[_Position.SubLabelVerpackung.Etikett].DefaultPrinter;
 

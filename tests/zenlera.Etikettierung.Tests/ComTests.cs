@@ -143,7 +143,7 @@ namespace zenlera.Etikettierung.Tests
         public void vmPositionen_prints_the_active_positions_labels_from_the_Standardprofil_with_the_customer_label_as_base()
         {
             Exec("UPDATE KHKKontokorrent SET USER_VKPosEtikett='Kundenetikett' WHERE Kto='D10000'");
-            Exec("INSERT INTO KHKVKBelege (Mandant, BelID, Belegjahr, Belegnummer, A0Empfaenger) VALUES (1, 4711, 2026, 15, 'D10000')");
+            Exec("INSERT INTO KHKVKBelege (Mandant, BelID, Belegjahr, Belegnummer, A0Empfaenger) VALUES (2, 4700, 2026, 15, 'D10000'), (1, 4711, 2026, 15, 'D10000')");
             Exec(@"INSERT INTO KHKVKBelegePositionen (Mandant, BelPosID, BelID, PosType, Position, Artikelnummer, AuspraegungID, MengeBasiseinheit, MengeVKEinheit, MengeVKUmrechnung) VALUES
                 (1, 1, 4711, 1, '1', 'A-100', 0, 'Stk', 'Kar', 12), (1, 2, 4711, 1, '2', 'B-200', 0, 'Stk', 'Kar', 12)");
             Exec("INSERT INTO KHKArtikel (Mandant, Artikelnummer, UmrechnungsfaktorVPVK, USER_Etikettierung) VALUES (1, 'A-100', 2.5, -1), (1, 'B-200', 1, 0)");
@@ -154,7 +154,7 @@ namespace zenlera.Etikettierung.Tests
             const string query = "SELECT Artikelnummer FROM KHKVKBelegePositionen WHERE $WHERECLAUSE$ AND Mandant=@Mandant";
             Label(2, "VKPosition", "Position", "Lager", query);
             Label(3, "VKPosition", "Kundenetikett", "Kundendrucker", query);
-            Label(4, "VKPosition", "Karton", "-", query);
+            Label(4, "VKPositionVerkauf", "Karton", "-", query);
 
             var positionen = new vmPositionen();
             positionen.Init(Mandant, LabelType.VKPosition, Erfassungsart.VKAuft);
@@ -165,6 +165,26 @@ namespace zenlera.Etikettierung.Tests
             Assert.Equal(2, Count(Printed("Versand"), "artikelnummer: A-100"));
             Assert.Null(Printed("Lager"));
             Assert.DoesNotContain("B-200", Printed("Kundendrucker") + Printed("Versand"));
+        }
+
+        [Fact]
+        public void vmPositionen_keeps_an_empty_document_for_an_unknown_id_and_prints_a_packaging_label_without_a_sales_label()
+        {
+            Exec("INSERT INTO KHKArtikel (Mandant, Artikelnummer) VALUES (1, 'A-100'), (1, 'B-200')");
+            Exec("INSERT INTO KHKArtikelVarianten (Mandant, Artikelnummer, AuspraegungID) VALUES (1, 'A-100', 0), (1, 'B-200', 0)");
+            Exec("INSERT INTO netEtikettenArtikelProfilArtikel (Artikelnummer, Mandant, ProfilID) VALUES ('A-100', 1, 7)");
+            Exec("INSERT INTO netEtikettenArtikelProfilKategorie (ProfilID, Kategorie, Etikett, Mengenberechnung) VALUES (7, 'ArtikelVerpackung', 'Palette', '2')");
+            Label(2, "ArtikelVerpackung", "Palette", "Palettendrucker", "SELECT Artikelnummer FROM KHKArtikel WHERE Mandant=@Mandant");
+
+            var positionen = new vmPositionen();
+            positionen.Init(Mandant, LabelType.Artikel);
+            Assert.False(positionen.LoadBeleg(999));
+            Assert.Equal(0, positionen.PositionenCount());
+            positionen.AddPosition("A-100", 0, false, true);
+            positionen.AddPosition("B-200", 0); // no profile and no [Standardprofil]
+            positionen.PrintLabels(false);
+
+            Assert.Equal(2, Count(Printed("Palettendrucker"), "artikelnummer: A-100"));
         }
     }
 }
