@@ -25,9 +25,9 @@ namespace zenlera.Etikettierung.ValidationRules
                 switch (OLClass.ClassName)
                 {
                     case "Artikel":
-                        // value is null when Nullable is not true and the input is empty, so
-                        // ToString throws here.
-                        string strArtikelnummer = value.ToString() ?? "";
+                        // value is null when Nullable is not true and the input is empty; it is
+                        // then looked up as "" and not found.
+                        string strArtikelnummer = value?.ToString() ?? "";
                         // The article must exist in KHKArtikel; the number is embedded through
                         // ToSQL.
                         string dbArtikelnummer = coreApp.DbLookup.GetString("Artikelnummer", "KHKArtikel", "Artikelnummer = " + strArtikelnummer.ToSQL());

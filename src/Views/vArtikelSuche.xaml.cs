@@ -94,11 +94,16 @@ namespace zenlera.Etikettierung.Views
 
         /// <summary>
         /// Runs back on the UI thread, where the bound collection may be changed. An exception in
-        /// DoWork would make reading e.Result throw here.
+        /// DoWork is shown instead of a result.
         /// </summary>
         private void backgroundWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             VmArtikelSuche.Artikel.Clear();
+            if (e.Error != null)
+            {
+                ExMessageBox.Show(e.Error);
+                return;
+            }
             foreach (models.Artikel obj in (List<models.Artikel>)e.Result)
                 VmArtikelSuche.Artikel.Add(obj);
         }

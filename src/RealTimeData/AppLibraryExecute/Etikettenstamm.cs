@@ -69,9 +69,10 @@ namespace zenlera.Etikettierung.RealTimeData.AppLibraryExecute
 								// The parameter names here differ in case from those added below,
 								// so @Etikettname has to resolve without regard to case.
 								command.CommandText = @"
-SELECT Etikett, Drucker, Datenquelle FROM netEtikett WHERE AddIn='zenlera.Etikettierung' AND Kategorie=@Kategorie AND EtikettName=@Etikettname";
+SELECT Etikett, Drucker, Datenquelle FROM netEtikett WHERE AddIn='zenlera.Etikettierung' AND Kategorie=@Kategorie AND EtikettName=@Etikettname AND Mandant=@Mandant";
 								command.AppendInParameter("Kategorie", typeof(string), this.Data["Kategorie"].ToString());
 								command.AppendInParameter("EtikettName", typeof(string), this.Data["EtikettName"].ToString());
+								command.AppendInParameter("Mandant", typeof(short), this.Mandant.Id);
 
 								byte[] label = null;
 								byte[] drucker = null;
@@ -100,6 +101,7 @@ SELECT Etikett, Drucker, Datenquelle FROM netEtikett WHERE AddIn='zenlera.Etiket
 								File.WriteAllText(sql, datenquelle);
 							}
 
+							saveFileDialog1.Dispose();
 							break;
 						}
 					#endregion
