@@ -27,7 +27,7 @@ namespace zenlera.Etikettierung.Core
             command.Prepare(_Query, _Params);
 
             GenericRowSet data = new GenericRowSet();
-            GenericRowSetAdapter adapter = new GenericRowSetAdapter((IGenericDevice)AppCore.Mandant.MainDevice);
+            GenericRowSetAdapter adapter = new GenericRowSetAdapter(AppCore.Mandant.MainDevice);
             adapter.SelectCommand = command;
 
             adapter.Fill(data);
@@ -513,7 +513,7 @@ WHERE eb.Belegkennzeichen=@Belegkennzeichen AND eb.Erfassungsart=@Erfassungsart 
         #endregion
 
         #region Artikelprofile
-        public ArtikelProfilKategorieCollection GetArtikelProfilKategoien(int _ProfilID)
+        public ArtikelProfilKategorieCollection GetArtikelProfilKategorien(int _ProfilID)
         {
             ArtikelProfilKategorieCollection returnValue = new ArtikelProfilKategorieCollection();
 

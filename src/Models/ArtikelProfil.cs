@@ -27,7 +27,7 @@ namespace zenlera.Etikettierung.Models
 		{
 			this.ProfilID = _Reader.GetInt32("ProfilID");
 			this.Bezeichnung = _Reader.GetString("Bezeichnung");
-			this.Kategorien = AppCore.DBLayer.GetArtikelProfilKategoien(this.ProfilID);
+			this.Kategorien = AppCore.DBLayer.GetArtikelProfilKategorien(this.ProfilID);
 		}
 
 		public void InitOL(Mandant _Mandant)
@@ -39,7 +39,7 @@ namespace zenlera.Etikettierung.Models
 		{
 			this.ProfilID = _ProfilID;
 			this.Bezeichnung = AppCore.DBLayer.GetArtikelProfilBezeichnung(_ProfilID);
-			this.Kategorien = AppCore.DBLayer.GetArtikelProfilKategoien(_ProfilID);
+			this.Kategorien = AppCore.DBLayer.GetArtikelProfilKategorien(_ProfilID);
 		}
 
 		public void Save()

@@ -219,7 +219,7 @@ namespace zenlera.Etikettierung.Models
 			{
 				using (ListLabel ll = new ListLabel())
 				{
-					TraceFrogger.LogDebug("PrintLabel started. Usercontext: " + Environment.UserDomainName + @"\" + Environment.UserName);
+					TraceLogger.LogDebug("PrintLabel started. Usercontext: " + Environment.UserDomainName + @"\" + Environment.UserName);
 
 					ll.LicensingInfo = this.LL_Licence;
 					// No dialogs are shown, so printing can run unattended on document save.
@@ -244,7 +244,7 @@ namespace zenlera.Etikettierung.Models
 			catch (Exception exp)
 			{
 				// Logs the error and rethrows it, so the caller still sees the failure.
-				TraceFrogger.LogError(exp);
+				TraceLogger.LogError(exp);
 				throw;
 			}
 		}

@@ -6,7 +6,7 @@ namespace zenlera.Etikettierung.Core
     /// <summary>
     /// Logging through System.Diagnostics.Trace.
     /// </summary>
-    public static class TraceFrogger
+    public static class TraceLogger
     {
         public static void LogDebug(string _Message)
         {
