@@ -11,7 +11,7 @@ namespace zenlera.Etikettierung.Models
 	[System.Runtime.InteropServices.ClassInterface(System.Runtime.InteropServices.ClassInterfaceType.None)]
 	public class CommandParameterList : List<CommandParameter>, ICommandParameterList
 	{
-		public void Add(CommandParameter _Param)
+		public new void Add(CommandParameter _Param)
 		{
 			base.Add(_Param);
 		}
@@ -46,7 +46,7 @@ namespace zenlera.Etikettierung.Models
 		/// <summary>
 		/// Exposed as a method, which hides List.Count for callers going through this class.
 		/// </summary>
-		public int Count()
+		public new int Count()
 		{
 			return base.Count;
 		}
@@ -78,7 +78,7 @@ namespace zenlera.Etikettierung.Models
 			this.Value = _Value;
 			if (_Type != null)
 				this.Type = _Type;
-			else if (_Type == null && this.Value != null)
+			else if (this.Value != null)
 				this.Type = _Value.GetType();
 		}
 	}

@@ -47,7 +47,7 @@ namespace zenlera.Etikettierung.Models
     public override int GetHashCode()
     {
       // Hashes only Name, to stay consistent with Equals.
-      return 539060726 + EqualityComparer<string>.Default.GetHashCode(Name); ;
+      return 539060726 + EqualityComparer<string>.Default.GetHashCode(Name);
     }
   }
 }

@@ -15,12 +15,11 @@ namespace zenlera.Etikettierung.ValidationRules
                 return ValidationResult.ValidResult;
             else
             {
-                if (value is string)
+                if (value is string str)
                 {
-                    string str = (string)value;
                     if (string.IsNullOrEmpty(str))
                         return ValidationResult.ValidResult;
-                    else if (int.TryParse(str, out var _o))
+                    else if (int.TryParse(str, out _))
                         return ValidationResult.ValidResult;
                 }
                 return new ValidationResult(false, "Der angegebene Wert ist keine gültige Ganzzahl");

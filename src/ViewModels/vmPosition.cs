@@ -30,7 +30,7 @@ namespace zenlera.Etikettierung.ViewModels
             ProfilID = _Reader.GetInt32("ProfilID");
 
             if (_Reader.Contains("USER_Etikettierung"))
-                Aktiv = _Reader.GetNullableInt16("USER_Etikettierung").GetValueOrDefault(0) == 0 ? false : true;
+                Aktiv = _Reader.GetNullableInt16("USER_Etikettierung").GetValueOrDefault(0) != 0;
             if (_Reader.Contains("BelID"))
                 BelID = _Reader.GetInt32("BelID");
             if (_Reader.Contains("BelPosID"))
@@ -75,9 +75,9 @@ namespace zenlera.Etikettierung.ViewModels
 
             // Kategorien
             SubLabelBasis = new ArtikelProfilKategorie(Kategorie, _Reader.GetNullableString("EtikettBasis"), _Reader.GetNullableString("DruckerBasis"), _Reader.GetNullableString("MengenberechnungBasis"));
-            if (KategorieVerkauf != LabelType.UNKNOWN && _MitVerkauf == true)
+            if (KategorieVerkauf != LabelType.UNKNOWN && _MitVerkauf)
                 SubLabelVerkauf = new ArtikelProfilKategorie(KategorieVerkauf, _Reader.GetNullableString("EtikettVerkauf"), _Reader.GetNullableString("DruckerVerkauf"), _Reader.GetNullableString("MengenberechnungVerkauf"));
-            if (KategorieVerpackung != LabelType.UNKNOWN && _MitVerpackung == true)
+            if (KategorieVerpackung != LabelType.UNKNOWN && _MitVerpackung)
                 SubLabelVerpackung = new ArtikelProfilKategorie(KategorieVerpackung, _Reader.GetNullableString("EtikettVerpackung"), _Reader.GetNullableString("DruckerVerpackung"), _Reader.GetNullableString("MengenberechnungVerpackung"));
         }
 

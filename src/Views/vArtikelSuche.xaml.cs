@@ -154,7 +154,7 @@ namespace zenlera.Etikettierung.Views
             if (VmArtikelSuche.SelectedArtikel != null)
             {
                 // Only the article number leaves the dialog, not the article object.
-                ReturnString = VmArtikelSuche.SelectedArtikel?.Artikelnummer;
+                ReturnString = VmArtikelSuche.SelectedArtikel.Artikelnummer;
                 Close();
             }
         }

@@ -28,10 +28,8 @@ namespace zenlera.Etikettierung.Views
         /// </summary>
         public void Load(int? _BelID = null)
         {
-            var vm = (cVm.vmPositionen)this.DataContext;
-
-            vm.Init(coreApp.AppCore.Mandant, coreApp.LabelType.VKPosition, wTools.Erfassungsart.VKAuft);
-            if ((_BelID ?? 0) > 0) vm.LoadBeleg((int)_BelID);
+            vmPositionen.Init(coreApp.AppCore.Mandant, coreApp.LabelType.VKPosition, wTools.Erfassungsart.VKAuft);
+            if ((_BelID ?? 0) > 0) vmPositionen.LoadBeleg((int)_BelID);
 
             stayOpened = ((_BelID ?? 0) == 0);
         }
@@ -46,10 +44,9 @@ namespace zenlera.Etikettierung.Views
             // Disabled while printing to prevent a second print from a double click; re-enabled on
             // both success and failure.
             btnDrucken.IsEnabled = false;
-            var vm = (cVm.vmPositionen)this.DataContext;
             try
             {
-                vm.PrintLabels(false);
+                vmPositionen.PrintLabels(false);
                 btnDrucken.IsEnabled = true;
 
                 if (stayOpened)

@@ -109,7 +109,7 @@ SELECT Etikett, Drucker, Datenquelle FROM netEtikett WHERE AddIn='zenlera.Etiket
 						{
 							// A null category passes the ?. here and then throws on
 							// ToUpperInvariant below.
-							string label = this.Data["Kategorie"]?.ToString();
+							string kategorie = this.Data["Kategorie"]?.ToString();
 
 							//Designer öffnen
 							CommandParameterList _Params = new CommandParameterList();
@@ -119,14 +119,14 @@ SELECT Etikett, Drucker, Datenquelle FROM netEtikett WHERE AddIn='zenlera.Etiket
 							// the following variables mean different things per category.
 							// Categories with no branch, or an empty one, open the designer with
 							// no parameters.
-							switch (label.ToUpperInvariant())
+							switch (kategorie.ToUpperInvariant())
 							{
 								///Adresse drucken 
 								case "ADRESSE":
 									// SQL-Parameter setzen
 									_Params.Add("$WHERECLAUSE$", typeof(string), "KHKAdressen.Adresse=@Adresse");
 									_Params.Add("Adresse", typeof(int), this.MacroTempVars["_Param1"]);
-									_Params.Add("Mandant", typeof(short), ((WpfHostMandant)this.Mandant).Id);
+									_Params.Add("Mandant", typeof(short), this.Mandant.Id);
 
 									break;
 								///Artikelstamm drucken
@@ -135,7 +135,7 @@ SELECT Etikett, Drucker, Datenquelle FROM netEtikett WHERE AddIn='zenlera.Etiket
 									_Params.Add("$WHERECLAUSE$", typeof(string), "KHKArtikel.Artikelnummer=@Artikelnummer AND KHKArtikelVarianten.AuspraegungID=@AuspraegungID");
 									_Params.Add("Artikelnummer", typeof(string), this.MacroTempVars["_Param1"]);
 									_Params.Add("AuspraegungID", typeof(int), this.MacroTempVars["_Param2"]);
-									_Params.Add("Mandant", typeof(short), ((WpfHostMandant)this.Mandant).Id);
+									_Params.Add("Mandant", typeof(short), this.Mandant.Id);
 									_Params.Add("$CLAUSE_SERIENNUMMER$", typeof(string), "1=1");
 									_Params.Add("$CLAUSE_CHARGE$", typeof(string), "1=1");
 
@@ -146,7 +146,7 @@ SELECT Etikett, Drucker, Datenquelle FROM netEtikett WHERE AddIn='zenlera.Etiket
 									_Params.Add("$WHERECLAUSE$", typeof(string), "KHKArtikelKunden.Artikelnummer=@Artikelnummer AND KHKArtikelKunden.AuspraegungID=@AuspraegungID AND KHKArtikelKunden.Kunde=@Kunde");
 									_Params.Add("Kunde", typeof(string), this.MacroTempVars["_Param1"]);
 									_Params.Add("Artikelnummer", typeof(string), this.MacroTempVars["_Param2"]);
-									_Params.Add("Mandant", typeof(short), ((WpfHostMandant)this.Mandant).Id);
+									_Params.Add("Mandant", typeof(short), this.Mandant.Id);
 									// Only this case converts the value with ToInt before adding
 									// it; the other cases pass the raw value.
 									_Params.Add("AuspraegungID", typeof(int), this.MacroTempVars["_Param3"].ToInt());
@@ -159,7 +159,7 @@ SELECT Etikett, Drucker, Datenquelle FROM netEtikett WHERE AddIn='zenlera.Etiket
 								///Beleg EK 
 								case "EKBELEG":
 									// Mandant
-									_Params.Add("Mandant", typeof(short), ((WpfHostMandant)this.Mandant).Id);
+									_Params.Add("Mandant", typeof(short), this.Mandant.Id);
 									// BelID
 									_Params.Add("BelID", typeof(int), this.MacroTempVars["_Param1"]);
 									break;
@@ -167,7 +167,7 @@ SELECT Etikett, Drucker, Datenquelle FROM netEtikett WHERE AddIn='zenlera.Etiket
 								case "EKPOSITION":
 									// SQL-Parameter setzen 
 									_Params.Add("$WHERECLAUSE$", typeof(string), "KHKEKBelege.BelID=@BelID");
-									_Params.Add("Mandant", typeof(short), ((WpfHostMandant)this.Mandant).Id);
+									_Params.Add("Mandant", typeof(short), this.Mandant.Id);
 									// BelID
 									_Params.Add("BelID", typeof(int), this.MacroTempVars["_Param1"]);
 									// SERIENNUMMER
@@ -184,7 +184,7 @@ SELECT Etikett, Drucker, Datenquelle FROM netEtikett WHERE AddIn='zenlera.Etiket
 									// PlatzID stays 0.
 									IGenericCommand command = this.Mandant.CreateCommand("SELECT PlatzID FROM KHKArtikel WHERE Artikelnummer=@Artikelnummer AND Mandant=@Mandant");
 									command.AppendInParameter("Artikelnummer", typeof(string), this.MacroTempVars["_Param1"]);
-									command.AppendInParameter("Mandant", typeof(short), ((WpfHostMandant)this.Mandant).Id);
+									command.AppendInParameter("Mandant", typeof(short), this.Mandant.Id);
 
 									int platzID = 0;
 									using (IGenericReader reader = command.ExecuteReader(GenericReaderBehaviour.SequentialAccess))
@@ -194,7 +194,7 @@ SELECT Etikett, Drucker, Datenquelle FROM netEtikett WHERE AddIn='zenlera.Etiket
 									}
 
 									// SQL-Parameter setzen
-									_Params.Add("Mandant", typeof(short), ((WpfHostMandant)this.Mandant).Id);
+									_Params.Add("Mandant", typeof(short), this.Mandant.Id);
 									_Params.Add("Artikelnummer", typeof(string), this.MacroTempVars["_Param1"]);
 									_Params.Add("AuspraegungID", typeof(int), this.MacroTempVars["_Param2"]);
 									_Params.Add("PlatzID", typeof(int), platzID);
@@ -205,7 +205,7 @@ SELECT Etikett, Drucker, Datenquelle FROM netEtikett WHERE AddIn='zenlera.Etiket
 									// SQL-Parameter setzen 
 									_Params.Add("$WHERECLAUSE$", typeof(string), "KHKKontokorrent.Kto=@Kto");
 									_Params.Add("Kto", typeof(string), this.MacroTempVars["_Param1"]);
-									_Params.Add("Mandant", typeof(short), ((WpfHostMandant)this.Mandant).Id);
+									_Params.Add("Mandant", typeof(short), this.Mandant.Id);
 
 									break;
 								// Lagerplatz
@@ -214,7 +214,7 @@ SELECT Etikett, Drucker, Datenquelle FROM netEtikett WHERE AddIn='zenlera.Etiket
 									_Params.Add("$WHERECLAUSE$", typeof(string), "KHKLagerplaetze.Kurzbezeichnung=@Kurzbezeichnung");
 									// The storage place name comes from "_Param2", not "_Param1".
 									_Params.Add("Kurzbezeichnung", typeof(string), this.MacroTempVars["_Param2"]);
-									_Params.Add("Mandant", typeof(short), ((WpfHostMandant)this.Mandant).Id);
+									_Params.Add("Mandant", typeof(short), this.Mandant.Id);
 
 									break;
 								// NEU
@@ -222,14 +222,14 @@ SELECT Etikett, Drucker, Datenquelle FROM netEtikett WHERE AddIn='zenlera.Etiket
 									break;
 								// NEU
 								case "NETFAPOS":
-									_Params.Add("Mandant", typeof(short), ((WpfHostMandant)this.Mandant).Id);
+									_Params.Add("Mandant", typeof(short), this.Mandant.Id);
 									_Params.Add("BelID", typeof(int), this.MacroTempVars["_Param1"]);
 									_Params.Add("$WHERECLAUSE$", typeof(string), "1 = 1");
 									// "1 = 1" and "1=1" fill a required placeholder with a
 									// condition that filters nothing.
 									break;
 								case "SAGEFA":
-									_Params.Add("Mandant", typeof(short), ((WpfHostMandant)this.Mandant).Id);
+									_Params.Add("Mandant", typeof(short), this.Mandant.Id);
 									// BelID
 									_Params.Add("BelID", typeof(int), this.MacroTempVars["_Param1"]);
 									// SERIENNUMMER
@@ -246,7 +246,7 @@ SELECT Etikett, Drucker, Datenquelle FROM netEtikett WHERE AddIn='zenlera.Etiket
 								// Beleg VK 
 								case "VKBELEG":
 									// Mandant
-									_Params.Add("Mandant", typeof(short), ((WpfHostMandant)this.Mandant).Id);
+									_Params.Add("Mandant", typeof(short), this.Mandant.Id);
 									// BelID
 									_Params.Add("BelID", typeof(int), this.MacroTempVars["_Param1"]);
 
@@ -255,7 +255,7 @@ SELECT Etikett, Drucker, Datenquelle FROM netEtikett WHERE AddIn='zenlera.Etiket
 								case "VKPOSITION":
 									// SQL-Parameter setzen 
 									_Params.Add("$WHERECLAUSE$", typeof(string), "KHKVKBelege.BelID=@BelID");
-									_Params.Add("Mandant", typeof(short), ((WpfHostMandant)this.Mandant).Id);
+									_Params.Add("Mandant", typeof(short), this.Mandant.Id);
 									// BelID
 									_Params.Add("BelID", typeof(int), this.MacroTempVars["_Param1"]);
 									// SERIENNUMMER
@@ -265,7 +265,7 @@ SELECT Etikett, Drucker, Datenquelle FROM netEtikett WHERE AddIn='zenlera.Etiket
 
 									break;
 								case "VKPOSITIONSTUECKLISTE":
-									_Params.Add("Mandant", typeof(short), ((WpfHostMandant)this.Mandant).Id);
+									_Params.Add("Mandant", typeof(short), this.Mandant.Id);
 									// This placeholder clause is fixed to BelPosID = 0 and does
 									// not use any input.
 									_Params.Add("$WHERECLAUSE$", typeof(string), "BelPosID = 0");
@@ -282,7 +282,7 @@ SELECT Etikett, Drucker, Datenquelle FROM netEtikett WHERE AddIn='zenlera.Etiket
 
 							// The constructor loads the printer and query data at once, so AddIn
 							// and EtikettName have to identify a stored label.
-							_LL = new LLLabel(this.Data["AddIn"]?.ToString(), label, this.Data["EtikettName"]?.ToString());
+							_LL = new LLLabel(this.Data["AddIn"]?.ToString(), kategorie, this.Data["EtikettName"]?.ToString());
 							_LL.DesignLabel(_Params);
 
 							break;

@@ -30,13 +30,10 @@ namespace zenlera.Etikettierung.RealTimeData.Macros.Artikelstamm
                 switch (field)
                 {
                     case "Kunde":
-                        NamedParameter pathLogo = null;
-                        NamedParameter kundeVKPosEtikett = null;
-
                         string kontoKorrentKto = parameters.TryGetItem("Kunde")?.Value;
                         
-                        pathLogo = parameters.TryGetItem("_KundePfadLogo") ?? throw new ArgumentNullException("_KundePfadLogo");
-                        kundeVKPosEtikett = parameters.TryGetItem("_KundeVKPosEtikett") ?? throw new ArgumentNullException("_KundeVKPosEtikett");
+                        NamedParameter pathLogo = parameters.TryGetItem("_KundePfadLogo") ?? throw new ArgumentNullException("_KundePfadLogo");
+                        NamedParameter kundeVKPosEtikett = parameters.TryGetItem("_KundeVKPosEtikett") ?? throw new ArgumentNullException("_KundeVKPosEtikett");
                         
                         if(string.IsNullOrWhiteSpace(kontoKorrentKto))
                             throw new ArgumentNullException("Kunde");

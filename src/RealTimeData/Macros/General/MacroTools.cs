@@ -27,7 +27,6 @@ namespace zenlera.Etikettierung.RealTimeData.Macros.General
                 switch (parameters.TryGetItem("_Function")?.Value?.ToUpperInvariant())
                 {
                     case "COPY_LABEL":
-                        cmd = base.Mandant.CreateCommand();
                         cmd.CommandText = @"
 INSERT INTO netEtikett (AddIn, Kategorie, EtikettName, Mandant, Datenquelle, AngelegtVon, LetzteAenderungVon, Etikett, Drucker, ProjektTyp) 
 SELECT 
